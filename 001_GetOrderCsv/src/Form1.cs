@@ -350,7 +350,7 @@ namespace GetOrderCsv
 
                             //送信元と送信先 
                             msg.From.Add(new MailboxAddress("【自動】楽天ペイ注文取得", "rpay@support-desk.example"));
-                            msg.To.Add(new MailboxAddress(config.MailAddress));
+                            msg.To.Add(MailboxAddress.Parse(config.MailAddress));
                             msg.ReplyTo.Add(new MailboxAddress("サンプル運営事務局", "support@support-desk.example"));
 
                             //件名 

@@ -57,7 +57,7 @@ namespace RakutenPayLib
             Assembly myAssembly = System.Reflection.Assembly.GetEntryAssembly();
             // Directory of the running exe with a trailing backslash, so "GetOrderCsv.exe" can be
             // appended directly. Example: "C:\App\Tool.exe" gives "C:\App\".
-            strOwnpath = myAssembly.Location.Substring(0, myAssembly.Location.LastIndexOf(@"\")) + @"\";
+            strOwnpath = myAssembly.Location.Substring(0, myAssembly.Location.LastIndexOf(Path.DirectorySeparatorChar)) + @"\";
 
 			bool flag = true;
 			setting = LocalConfig.ConfigLoad();

@@ -1,11 +1,11 @@
-using RakutenPayLib.Csv.Out;
+using static RakutenPayLib.Csv.Out;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.IO;
 using CsvHelper;
 using RakutenPayLib.RequestJson;
-using RakutenPayLib.Csv.In;
-using RakutenPayLib.ResponseJson;
+using static RakutenPayLib.Csv.In;
+using static RakutenPayLib.ResponseJson;
 
 namespace RakutenPayLib
 {

@@ -5,15 +5,11 @@ using System.IO;
 using System.Security.Permissions;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Csv;
 using static RakutenPayLib.IF;
 using static RakutenPayLib.Library;
 using CsvHelper;
 using RestSharp;
-using ResponseJson;
-using CsvJsonConverter;
 using System.Reflection;
-using LocalConfig;
 
 namespace RakutenPayLib
 {

@@ -7,7 +7,7 @@ using System.IO;
 using MetroFramework.Controls;
 using System.Security.Cryptography;
 using System.Net.Http;
-using Csv.Out;
+using static RakutenPayLib.Csv.Out;
 using static RakutenPayLib.ServerConfig.JsonGetRpayUserInfoResult;
 using RestSharp;
 using System.Reflection;

@@ -10,8 +10,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using System.Net.Http;
-using Csv.In;
-using Csv.Out;
 
 namespace RakutenPayLib
 {

@@ -1,8 +1,8 @@
 using CsvHelper;
 using CsvHelper.Configuration;
 using Newtonsoft.Json;
-using RakutenPayLib.Csv.Out;
-using RakutenPayLib.ResponseJson;
+using static RakutenPayLib.Csv.Out;
+using static RakutenPayLib.ResponseJson;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;

@@ -132,6 +132,7 @@ namespace RakutenPayLib
 
         private static void FullControl(String FilePath)
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return; // file ACLs exist on Windows only
             var everyoneFullControl = new FileSystemAccessRule(new NTAccount("everyone"), FileSystemRights.FullControl, AccessControlType.Allow);
             var infomation = File.GetAccessControl(FilePath);
             infomation.AddAccessRule(everyoneFullControl);
@@ -182,7 +183,7 @@ namespace RakutenPayLib
             // main_*.exe のパス
             var MainEXEPath = Assembly.GetEntryAssembly();
             var MainEXE = MainEXEPath.Location;
-            var MainPath = MainEXE.Substring(0, MainEXE.LastIndexOf(@"\"));
+            var MainPath = MainEXE.Substring(0, MainEXE.LastIndexOf(Path.DirectorySeparatorChar));
 
             ConfigSave(setting,filePath + "auto.config");
         }
@@ -210,7 +211,7 @@ namespace RakutenPayLib
             // main_*.exe のパス
             var MainEXEPath = Assembly.GetEntryAssembly();
             var MainEXE = MainEXEPath.Location;
-            var MainPath = MainEXE.Substring(0, MainEXE.LastIndexOf(@"\"));
+            var MainPath = MainEXE.Substring(0, MainEXE.LastIndexOf(Path.DirectorySeparatorChar));
 
             ConfigSave(setting,filePath + "rpay.config");
 

@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using RakutenPayLib.RequestJson;
-using RakutenPayLib.ResponseJson;
+using static RakutenPayLib.ResponseJson;
 using RestSharp;
 using RestSharp.Serializers;
 using System;

@@ -334,7 +334,7 @@ namespace RakutenPayLib
             ToApi<JsonSetRpayUserInstalledVersion, string>(url, json);
         }
 
-        static public (IRestResponse, JsonGetRpayUserInfoResult) GetRpayUserInfo(string UserId)
+        static public (IRestResponse rest, JsonGetRpayUserInfoResult JsonResult) GetRpayUserInfo(string UserId)
         {
             string url = ServerConfig.ServiceMethod + ServerConfig.ServiceHost + "/api/users";
             // Sets the User-Agent prefix for all later calls, so this call is expected to run
