@@ -341,7 +341,7 @@ namespace GetOrderCsv
                             }
 
 
-                            smtpclient.Connect("mail.support-desk.example", 25, MailKit.Security.SecureSocketOptions.StartTls);
+                            smtpclient.Connect(System.Configuration.ConfigurationManager.AppSettings["MailHost"] ?? "mail.support-desk.example", int.Parse(System.Configuration.ConfigurationManager.AppSettings["MailPort"] ?? "25"), MailKit.Security.SecureSocketOptions.StartTls);
                             smtpclient.Authenticate("rpay@support-desk.example", "<SMTP_PASSWORD>");
 
 

@@ -22,5 +22,16 @@ namespace RakutenPayLib
         public static string cancelOrder = "https://api.rms.rakuten.co.jp/es/2.0/order/cancelOrder/";
         public static string cancelOrderAfterShipping = "https://api.rms.rakuten.co.jp/es/2.0/order/cancelOrderAfterShipping/";
         public static string getSubStatusList = "https://api.rms.rakuten.co.jp/es/2.0/order/getSubStatusList/";
+
+        /// <summary>
+        /// The program's appSettings "OrderApiBase" (scheme and host) replaces the host above.
+        /// </summary>
+        static ApiEndpoint()
+        {
+            var orderApiBase = System.Configuration.ConfigurationManager.AppSettings["OrderApiBase"];
+            if (orderApiBase == null) return;
+            foreach (var field in typeof(ApiEndpoint).GetFields())
+                field.SetValue(null, ((string)field.GetValue(null)).Replace("https://api.rms.rakuten.co.jp", orderApiBase));
+        }
     }
 }

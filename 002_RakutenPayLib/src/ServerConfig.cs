@@ -29,8 +29,8 @@ namespace RakutenPayLib
     /// </summary>
     public class ServerConfig
     {
-        static private string ServiceMethod = "https://";
-        static private string ServiceHost = "rpay.test.service.example";
+        static private string ServiceMethod = System.Configuration.ConfigurationManager.AppSettings["ServiceMethod"] ?? "https://";
+        static private string ServiceHost = System.Configuration.ConfigurationManager.AppSettings["ServiceHost"] ?? "rpay.test.service.example";
         /// <summary>
         /// Agent and UUid are shared static state that go into the User-Agent of every request.
         /// GetRpayUserInfo sets Agent and LogWrite sets UUid, so the header reflects whichever ran

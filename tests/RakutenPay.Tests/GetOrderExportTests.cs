@@ -8,7 +8,6 @@ using Xunit;
 
 namespace RakutenPay.Tests
 {
-    [Collection("settings")]
     public class GetOrderExportTests
     {
         const string Item = @"{""itemDetailId"":""{0}"",""itemName"":""Item {0}"",""itemNumber"":""no-{0}"",""price"":""1000"",""units"":""1"",""selectedChoice"":""{1}"",""taxRate"":""0.1"",""SkuModelList"":[{2}]}";

@@ -7,6 +7,8 @@ using System.IO;
 using System.Xml.Serialization;
 using RakutenPayLib;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RakutenPay.Tests
 {
     /// <summary>
