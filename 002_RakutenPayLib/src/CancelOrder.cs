@@ -93,9 +93,10 @@ namespace RakutenPayLib
             {
                 //実行(*100)
                 dicOrderProgress = new Dictionary<string, string>();
-                // storeKeys and storeSecrets are indexed here before the ContainsKey check further
-                // down, so a store in the CSV but not in storeKeys throws KeyNotFoundException
-                // here rather than reaching the "store not found" log.
+                // The status lookup runs only for a store in storeKeys; the rows of any other store
+                // reach the "store not found" log below.
+                if (storeKeys.ContainsKey(StoreRequests.Key))
+                {
                 GetOrder getorder = new GetOrder(localConfig.UserId, StoreRequests.Key, storeKeys[StoreRequests.Key], storeSecrets[StoreRequests.Key], log);
                 RequestJson.getOrder rqjson = new RequestJson.getOrder();
                 // Order numbers go to the status lookup in batches of 100. For example, 250 orders
@@ -171,6 +172,7 @@ namespace RakutenPayLib
                         dicOrderProgress[order.orderNumber] = order.orderProgress;
                     }
                     rqjson.orderNumberList.Clear();
+                }
                 }
 
                 // Cancel requests run only after every status lookup for the store has finished,
