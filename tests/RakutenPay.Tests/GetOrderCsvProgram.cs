@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,9 @@ namespace RakutenPay.Tests
     {
         public static string Exe => Path.Combine(StandInServer.RepoRoot, "001_GetOrderCsv", "src", "bin", "Debug", "net48", "GetOrderCsv.exe");
 
+        /// <summary>The titles of the windows seen while the last run went on (Mono's X11 windows are named after their controls' text).</summary>
+        public static HashSet<string> Windows { get; } = new HashSet<string>();
+
         /// <returns>the exit code, and whether a message box titled 完了 was shown</returns>
         public static (int exitCode, bool messageBox) Run(params string[] args)
         {
@@ -23,6 +27,7 @@ namespace RakutenPay.Tests
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             var messageBox = false;
+            Windows.Clear();
             using (var process = Process.Start(info))
             {
                 var watch = Stopwatch.StartNew();
@@ -46,8 +51,14 @@ namespace RakutenPay.Tests
 
         private static string FindWindow(string title)
         {
-            return Xdotool("search --name .").Split('\n').Select(w => w.Trim()).Where(w => w.Length > 0)
-                .FirstOrDefault(w => Xdotool("getwindowname " + w).Trim() == title);
+            string found = null;
+            foreach (var w in Xdotool("search --name .").Split('\n').Select(x => x.Trim()).Where(x => x.Length > 0))
+            {
+                var name = Xdotool("getwindowname " + w).Trim();
+                Windows.Add(name);
+                if (name == title) found = w;
+            }
+            return found;
         }
 
         private static string Xdotool(string arguments)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -19,7 +21,8 @@ namespace RakutenPay.Tests
         public string OutDir { get; }
 
         /// <param name="data">the data to serve; null for the shipped data file</param>
-        public StandInServer(JObject data = null)
+        /// <param name="httpPort">the HTTP port (another than the programs' 18080 when a RecordingProxy sits in front)</param>
+        public StandInServer(JObject data = null, int httpPort = 18080)
         {
             OutDir = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(OutDir);
@@ -30,7 +33,7 @@ namespace RakutenPay.Tests
                 File.WriteAllText(dataPath, data.ToString());
             }
             var dll = Path.Combine(RepoRoot, "stubs", "StandIn", "bin", "Debug", "net10.0", "StandIn.dll");
-            var info = new ProcessStartInfo("dotnet", $"\"{dll}\" --data \"{dataPath}\" --out \"{OutDir}\"")
+            var info = new ProcessStartInfo("dotnet", $"\"{dll}\" --data \"{dataPath}\" --out \"{OutDir}\" --http-port {httpPort}")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -53,6 +56,13 @@ namespace RakutenPay.Tests
         /// The shipped data, to be changed by a test and handed back to the constructor.
         /// </summary>
         public static JObject ShippedData() => JObject.Parse(File.ReadAllText(ShippedDataPath));
+
+        /// <summary>The log records the programs sent to the back-office server, in order.</summary>
+        public List<JObject> Logs()
+        {
+            var path = Path.Combine(OutDir, "logs.jsonl");
+            return File.Exists(path) ? File.ReadAllLines(path).Select(JObject.Parse).ToList() : new List<JObject>();
+        }
 
         public void Dispose()
         {

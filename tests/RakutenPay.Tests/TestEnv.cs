@@ -32,6 +32,18 @@ namespace RakutenPay.Tests
         }
 
         /// <summary>
+        /// Writes auto.config beside rpay.config: the stores and the order statuses of the scheduled run.
+        /// </summary>
+        public static void WriteAutoConfig(string[] stores, string[] statuses)
+        {
+            using (var stream = File.Create(Path.Combine(SettingsFolder, "auto.config")))
+            {
+                new XmlSerializer(typeof(LocalConfig.AutoSetting)).Serialize(stream,
+                    new LocalConfig.AutoSetting { StoreCollection = stores.ToList(), CheckedCollection = statuses.ToList() });
+            }
+        }
+
+        /// <summary>
         /// Reads a CSV that the tools wrote: one dictionary per row, keyed by the header.
         /// </summary>
         public static List<Dictionary<string, string>> ReadCsv(string path, Encoding encoding)
