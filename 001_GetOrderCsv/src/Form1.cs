@@ -257,9 +257,14 @@ namespace GetOrderCsv
                                 json_searchOrder.orderProgressList = orderProgressList;
                                 json_searchOrder.PaginationRequestModel = new RakutenPayLib.RequestJson.SearchOrder.PaginationRequestModel_Class() { requestRecordsAmount = 1000, requestPage = page + 1 };
 
-                                // Only Results is checked on later pages; the return value of
-                                // execute is not used.
-                                order.execute(json_searchOrder);
+                                // A failed call on a later page stops the fetch as on the first page.
+                                if (!order.execute(json_searchOrder))
+                                {
+                                    dispMessage = "[" + order.RestResponse.ErrorMessage + "]" + order.RestResponse.Content;
+                                    log.ErrorWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), dispMessage);
+                                    dispMessageIcon = System.Windows.Forms.MessageBoxIcon.Error;
+                                    return;
+                                }
                                 log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "注文検索[Start]" + StartDateTime + "[End]" + EndDateTime + "[Page]" + page.ToString());
 
                                 if (order.Response.Results != null)
@@ -342,7 +347,8 @@ namespace GetOrderCsv
 
 
                             smtpclient.Connect(System.Configuration.ConfigurationManager.AppSettings["MailHost"] ?? "mail.support-desk.example", int.Parse(System.Configuration.ConfigurationManager.AppSettings["MailPort"] ?? "25"), MailKit.Security.SecureSocketOptions.StartTls);
-                            smtpclient.Authenticate("rpay@support-desk.example", "<SMTP_PASSWORD>");
+                            // The mail account comes from the program's settings (appSettings MailUser, MailPassword).
+                            smtpclient.Authenticate(System.Configuration.ConfigurationManager.AppSettings["MailUser"], System.Configuration.ConfigurationManager.AppSettings["MailPassword"]);
 
 
                             MimeMessage msg = new MimeMessage();
@@ -388,6 +394,10 @@ namespace GetOrderCsv
                 // 10:30:00 stores 10:29:00 and 10:30:00.
                 RakutenPayLib.ServerConfig.JsonUpdateRpayStoreDatetimeInfoResult resultinfo;
                 (restResponse, resultinfo) = RakutenPayLib.ServerConfig.UpdateRpayStoreDatetimeInfo(strUserId, strStoreId, checkDTime.AddMinutes(-1), checkDTime);
+                if (restResponse.IsSuccessful == false)
+                {
+                    log.ErrorWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "[StatusCode]" + restResponse.StatusCode.ToString() + "[Message]" + restResponse.ErrorMessage);
+                }
 
 
 

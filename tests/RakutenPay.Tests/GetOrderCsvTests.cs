@@ -63,24 +63,25 @@ namespace RakutenPay.Tests
             }
         }
 
+        // 1100 entries copied from order 2 on 2026-12-05. After orders 1 and 2, entries 997 and 998
+        // close page 1 and open page 2 of 1000, and both carry the same order number.
+        static JObject TwoPages() => Data(d =>
+        {
+            var orders = (JArray)d["orders"];
+            var template = orders.First(o => (string)o["orderNumber"] == "123456-20261202-0000000002");
+            for (int i = 0; i < 1100; i++)
+            {
+                var copy = (JObject)template.DeepClone();
+                copy["orderNumber"] = "123456-20261205-" + (1000 + (i < 998 ? i : i - 1)).ToString("D10");
+                copy["orderDatetime"] = "2026-12-05T00:00:00+0900";
+                orders.Add(copy);
+            }
+        });
+
         [Fact]
         public void PagingFetchesEveryPageDropsNumbersRepeatedAcrossPagesAndAsksDetailsAtMost100AtATime()
         {
-            // 1100 entries copied from order 2 on 2026-12-05. After orders 1 and 2, entries 997 and 998
-            // close page 1 and open page 2 of 1000, and both carry the same order number.
-            var data = Data(d =>
-            {
-                var orders = (JArray)d["orders"];
-                var template = orders.First(o => (string)o["orderNumber"] == "123456-20261202-0000000002");
-                for (int i = 0; i < 1100; i++)
-                {
-                    var copy = (JObject)template.DeepClone();
-                    copy["orderNumber"] = "123456-20261205-" + (1000 + (i < 998 ? i : i - 1)).ToString("D10");
-                    copy["orderDatetime"] = "2026-12-05T00:00:00+0900";
-                    orders.Add(copy);
-                }
-            });
-            using (var server = new StandInServer(data, 18081))
+            using (var server = new StandInServer(TwoPages(), 18081))
             using (var proxy = new RecordingProxy(18081))
             {
                 var dir = TestEnv.NewDataFolder();
@@ -96,6 +97,23 @@ namespace RakutenPay.Tests
                 Assert.Equal(numbers.Distinct(), asked.SelectMany(a => a));
                 Assert.Equal(1103, numbers.Count);
                 Assert.Equal("123456-20261208-0000000005", numbers.Last());
+            }
+        }
+
+        [Fact]
+        public void AFailedCallForALaterPageIsReportedWithoutACsv()
+        {
+            using (var server = new StandInServer(TwoPages(), 18081))
+            using (var proxy = new RecordingProxy(18081) { Fail = body => (int?)body["PaginationRequestModel"]?["requestPage"] == 2 })
+            {
+                var dir = TestEnv.NewDataFolder();
+                var (exitCode, messageBox) = GetOrderCsvProgram.Run("user01", "123456", Start, End, "100,300");
+
+                Assert.Equal(0, exitCode);
+                Assert.True(messageBox);
+                Assert.Empty(Messages(server, "error").Where(m => m.StartsWith("[例外発生]")));
+                Assert.Empty(proxy.Bodies("getOrder/"));
+                Assert.False(File.Exists(Path.Combine(dir, IF.OUT.GetOrder)));
             }
         }
 
@@ -140,6 +158,9 @@ namespace RakutenPay.Tests
                 Assert.Equal("OK", times.Status);
                 Assert.Equal(period[1], times.LastDatetime.ToString("yyyy-MM-ddTHH:mm:ss+0900"));
                 Assert.Equal(times.LastDatetime.AddMinutes(-1), times.StartDatetime);
+                // The mail account is read from the settings, not built into the program.
+                var latin1 = Encoding.GetEncoding(28591);
+                Assert.DoesNotContain(latin1.GetString(Encoding.Unicode.GetBytes("<SMTP_PASSWORD>")), latin1.GetString(File.ReadAllBytes(GetOrderCsvProgram.Exe)));
             }
         }
 

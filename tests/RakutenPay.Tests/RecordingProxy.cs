@@ -19,6 +19,9 @@ namespace RakutenPay.Tests
         private readonly int target;
         private readonly List<(string path, JObject body)> requests = new List<(string, JObject)>();
 
+        /// <summary>Requests whose JSON body this picks are not passed on but answered 502 Bad Gateway with no body.</summary>
+        public Func<JObject, bool> Fail = body => false;
+
         public RecordingProxy(int target, int port = 18080)
         {
             this.target = target;
@@ -43,7 +46,14 @@ namespace RakutenPay.Tests
         private void Forward(HttpListenerContext context)
         {
             var body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            lock (requests) requests.Add((context.Request.Url.AbsolutePath, body.StartsWith("{") ? JObject.Parse(body) : null));
+            var json = body.StartsWith("{") ? JObject.Parse(body) : null;
+            lock (requests) requests.Add((context.Request.Url.AbsolutePath, json));
+            if (json != null && Fail(json))
+            {
+                context.Response.StatusCode = (int)HttpStatusCode.BadGateway;
+                context.Response.Close();
+                return;
+            }
             using (var client = new WebClient())
             {
                 foreach (var header in new[] { "Authorization", "Content-Type", "User-Agent" })
