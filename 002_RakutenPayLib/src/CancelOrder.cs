@@ -100,78 +100,70 @@ namespace RakutenPayLib
                 GetOrder getorder = new GetOrder(localConfig.UserId, StoreRequests.Key, storeKeys[StoreRequests.Key], storeSecrets[StoreRequests.Key], log);
                 RequestJson.getOrder rqjson = new RequestJson.getOrder();
                 // Order numbers go to the status lookup in batches of 100. For example, 250 orders
-                // make two full calls here and one call of 50 after the loop.
-                foreach (var request in StoreRequests.Value)
+                // make calls of 100, 100 and 50, and every call's errors and messages are recorded.
+                foreach (var batch in StoreRequests.Value.Chunk(100))
                 {
-                    rqjson.orderNumberList.Add((string)request["orderNumber"]);
-                    if (rqjson.orderNumberList.Count >= 100)
+                    foreach (var request in batch)
                     {
-                        // Full batches read only OrderModelList. Results and MessageModelList from
-                        // these calls are not recorded, so errors in them never reach the CSV or
-                        // isError.
+                        rqjson.orderNumberList.Add((string)request["orderNumber"]);
+                    }
+                    if (rqjson.orderNumberList.Count > 0)
+                    {
                         ResponseJson.getOrder getorderResponse = getorder.getStatus(rqjson);
-                        foreach (var order in getorderResponse.OrderModelList)
+                        // A whole-request error in Results is copied onto every order number in the
+                        // batch as an ERROR message, so each order shows up in the result CSV.
+                        if (getorderResponse.Results != null)
                         {
-                            dicOrderProgress[order.orderNumber] = order.orderProgress;
+                            log.LogWrite(StoreRequests.Key, this, System.Reflection.MethodInfo.GetCurrentMethod(), "Resultsエラー[" + "ErrorCode]" + getorderResponse.Results.errorCode + "[Message]" + getorderResponse.Results.message);
+
+                            foreach (var orderNumber in rqjson.orderNumberList)
+                            {
+                                ResponseJson.getOrder.MessageModel_Class message = new ResponseJson.getOrder.MessageModel_Class
+                                {
+                                    orderNumber = orderNumber,
+                                    messageType = "ERROR",
+                                    messageCode = getorderResponse.Results.errorCode,
+                                    message = getorderResponse.Results.message
+                                };
+                                if (getorderResponse.MessageModelList == null)
+                                {
+                                    getorderResponse.MessageModelList = new List<ResponseJson.getOrder.MessageModel_Class>();
+                                }
+                                getorderResponse.MessageModelList.Add(message);
+                            }
                         }
-                        // Clearing the list reuses the same request object for the next batch; the
-                        // leftover batch is sent after this loop.
+                        if (getorderResponse.MessageModelList != null)
+                        {
+                            foreach (var modelMessage in getorderResponse.MessageModelList)
+                            {
+                                CancelOrderMessageCsv messageCsv = new CancelOrderMessageCsv()
+                                {
+                                    orderNumber = modelMessage.orderNumber,
+                                    messageType = modelMessage.messageType,
+                                    messageCode = modelMessage.messageCode,
+                                    message = modelMessage.message
+                                };
+                                //CSV出力情報登録
+                                storeResponseMessages[StoreRequests.Key].Add(messageCsv);
+                                if (modelMessage.messageType == "ERROR" || modelMessage.messageType == "WARN")
+                                {
+                                    this._isError = true;
+                                    log.LogWrite(StoreRequests.Key, this, System.Reflection.MethodInfo.GetCurrentMethod(), "エラーあり[" + modelMessage.messageType + "]" + "[OrderNumber]" + modelMessage.orderNumber + "[Code]" + modelMessage.messageCode + "[Message]" + modelMessage.message);
+                                }
+                            }
+                            log.LogWrite(StoreRequests.Key, this, System.Reflection.MethodInfo.GetCurrentMethod(), this.ExecType + "_MessageModelList取得");
+                        }
+                        // The status map is filled from OrderModelList even when Results reported an
+                        // error; an error response may leave it null.
+                        if (getorderResponse.OrderModelList != null)
+                        {
+                            foreach (var order in getorderResponse.OrderModelList)
+                            {
+                                dicOrderProgress[order.orderNumber] = order.orderProgress;
+                            }
+                        }
                         rqjson.orderNumberList.Clear();
                     }
-                }
-                if (rqjson.orderNumberList.Count > 0)
-                {
-                    ResponseJson.getOrder getorderResponse = getorder.getStatus(rqjson);
-                    // A whole-request error in Results is copied onto every order number in the
-                    // batch as an ERROR message, so each order shows up in the result CSV.
-                    if (getorderResponse.Results != null)
-                    {
-                        log.LogWrite(StoreRequests.Key, this, System.Reflection.MethodInfo.GetCurrentMethod(), "Resultsエラー[" + "ErrorCode]" + getorderResponse.Results.errorCode + "[Message]" + getorderResponse.Results.message);
-
-                        foreach (var orderNumber in rqjson.orderNumberList)
-                        {
-                            ResponseJson.getOrder.MessageModel_Class message = new ResponseJson.getOrder.MessageModel_Class
-                            {
-                                orderNumber = orderNumber,
-                                messageType = "ERROR",
-                                messageCode = getorderResponse.Results.errorCode,
-                                message = getorderResponse.Results.message
-                            };
-                            if (getorderResponse.MessageModelList == null)
-                            {
-                                getorderResponse.MessageModelList = new List<ResponseJson.getOrder.MessageModel_Class>();
-                            }
-                            getorderResponse.MessageModelList.Add(message);
-                        }
-                    }
-                    if (getorderResponse.MessageModelList != null)
-                    {
-                        foreach (var modelMessage in getorderResponse.MessageModelList)
-                        {
-                            CancelOrderMessageCsv messageCsv = new CancelOrderMessageCsv()
-                            {
-                                orderNumber = modelMessage.orderNumber,
-                                messageType = modelMessage.messageType,
-                                messageCode = modelMessage.messageCode,
-                                message = modelMessage.message
-                            };
-                            //CSV出力情報登録
-                            storeResponseMessages[StoreRequests.Key].Add(messageCsv);
-                            if (modelMessage.messageType == "ERROR" || modelMessage.messageType == "WARN")
-                            {
-                                this._isError = true;
-                                log.LogWrite(StoreRequests.Key, this, System.Reflection.MethodInfo.GetCurrentMethod(), "エラーあり[" + modelMessage.messageType + "]" + "[OrderNumber]" + modelMessage.orderNumber + "[Code]" + modelMessage.messageCode + "[Message]" + modelMessage.message);
-                            }
-                        }
-                        log.LogWrite(StoreRequests.Key, this, System.Reflection.MethodInfo.GetCurrentMethod(), this.ExecType + "_MessageModelList取得");
-                    }
-                    // The status map is filled from OrderModelList even when Results reported an
-                    // error. If the response leaves it null, this loop throws.
-                    foreach (var order in getorderResponse.OrderModelList)
-                    {
-                        dicOrderProgress[order.orderNumber] = order.orderProgress;
-                    }
-                    rqjson.orderNumberList.Clear();
                 }
                 }
 
@@ -187,8 +179,8 @@ namespace RakutenPayLib
 
                         string Url = "";
                         // An order missing from the status map, for example one the lookup did not
-                        // return, is skipped silently: no request is sent and no message is
-                        // recorded.
+                        // return, is skipped: no request is sent, and only the lookup's own message
+                        // for it, if any, is recorded.
                         if (dicOrderProgress.ContainsKey((string)request["orderNumber"]))
                         {
                             // Progress codes 100, 200, 300, 400 and 900 use the plain cancel
@@ -283,7 +275,8 @@ namespace RakutenPayLib
                     using (var streamWriter = new StreamWriter(localConfig.DataDirectory + @"\" + OutFile, true, IF.OUT.enc))
                     using (var csv = new CsvWriter(streamWriter))
                     {
-                        csv.Configuration.HasHeaderRecord = true;
+                        // Only a new, empty file gets the header; appended blocks carry none.
+                        csv.Configuration.HasHeaderRecord = streamWriter.BaseStream.Length == 0;
                         csv.Configuration.RegisterClassMap<CancelOrderMessageCsvMap>();
                         // Every field is quoted, so message text containing commas or quotes stays
                         // in a single column.

@@ -25,7 +25,9 @@ namespace RakutenPayLib
 
         void setteiLoad()
         {
-            // Clearing the tabs first keeps repeated reloads from stacking duplicate store tabs.
+            // Clearing the tabs first keeps repeated reloads from stacking duplicate store tabs; each
+            // removed tab is disposed with its store control.
+            for (int t = metroTabControl1.Controls.Count - 1; t >= 0; t--) metroTabControl1.Controls[t].Dispose();
             metroTabControl1.Controls.Clear();
             LocalConfig.RpaySetting config = LocalConfig.ConfigLoad();
             txtUserId.Text = config.UserId;
@@ -127,9 +129,8 @@ namespace RakutenPayLib
         {
             try
             {
-                // Saving is refused only when both fields are blank. One of them may still be
-                // empty.
-                if (txtDataDirectory.Text.Trim().Length == 0 && txtUserId.Text.Trim().Length == 0)
+                // Saving is refused when either field is blank.
+                if (txtDataDirectory.Text.Trim().Length == 0 || txtUserId.Text.Trim().Length == 0)
                 {
                     MetroMessageBox.Show(this, "設定を入力してください", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -175,9 +176,9 @@ namespace RakutenPayLib
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception error)
             {
-
+                MetroMessageBox.Show(this, error.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -158,7 +158,8 @@ namespace RakutenPayLib
                     using (var streamWriter = new StreamWriter(localConfig.DataDirectory + @"\" + IF.OUT.ConfirmOrderMessage, true, IF.OUT.enc))
                     using (var csv = new CsvWriter(streamWriter))
                     {
-                        csv.Configuration.HasHeaderRecord = true;
+                        // Only a new, empty file gets the header; appended blocks carry none.
+                        csv.Configuration.HasHeaderRecord = streamWriter.BaseStream.Length == 0;
                         csv.Configuration.RegisterClassMap<ConfirmOrderMessageCsvMap>();
                         csv.Configuration.QuoteAllFields = true;
                         csv.WriteRecords(storeResponseMessage.Value);

@@ -90,7 +90,7 @@ namespace RakutenPayLib
         {
             // Responses accumulate over all executes calls and are all passed to the converter.
             this.converter.AddJson(this._Responses);
-            this.converter.ExportCsv();
+            this.converter.ExportCsv(FilePath);
         }
 
         /// <summary>

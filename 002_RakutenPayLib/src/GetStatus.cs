@@ -424,13 +424,12 @@ namespace RakutenPayLib
             {
                 if (item.Value.Count > 0)
                 {
-                    // The file is opened in append mode and each store writes its own header. The
-                    // output therefore holds one header block per store, and rows from earlier
-                    // runs are kept.
+                    // The file is opened in append mode, and only a new, empty file gets the
+                    // header. Rows from earlier runs are kept.
                     using (StreamWriter sw = new StreamWriter(localConfig.DataDirectory + "\\" + IF.OUT.GetStatus, true, IF.OUT.enc))
                     using (var csv = new CsvWriter(sw))
                     {
-                        csv.Configuration.HasHeaderRecord = true;
+                        csv.Configuration.HasHeaderRecord = sw.BaseStream.Length == 0;
                         csv.Configuration.RegisterClassMap<GetStatusCsvMap>();
                         // Every field is quoted so that values containing commas or CRLF, such as
                         // the joined linkage numbers, stay in their column.
@@ -450,7 +449,7 @@ namespace RakutenPayLib
                         localConfig.DataDirectory + "\\" + IF.OUT.GetStatusMessage, true, IF.OUT.enc))
                     using (var csv = new CsvWriter(sw))
                     {
-                        csv.Configuration.HasHeaderRecord = true;
+                        csv.Configuration.HasHeaderRecord = sw.BaseStream.Length == 0;
                         csv.Configuration.RegisterClassMap<GetStatusMessageCsvMap>();
                         csv.Configuration.QuoteAllFields = true;
                         csv.WriteRecords(item.Value);

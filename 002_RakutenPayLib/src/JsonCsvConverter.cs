@@ -429,8 +429,9 @@ namespace RakutenPayLib
             /// <summary>
             /// GetOrderの出力配列をCSV出力する
             /// </summary>
+            /// <param name="FilePath">出力先。省略時はデータフォルダのIF.OUT.GetOrder</param>
             /// <returns>出力行数</returns>
-            public int ExportCsv()
+            public int ExportCsv(string FilePath = null)
             {
                 //CSVファイルの確認
                 var rpayLocalConfig = LocalConfig.ConfigLoad();
@@ -448,9 +449,9 @@ namespace RakutenPayLib
                 // callers tell "no data" apart from a real row count.
                 if (outCsv.Count > 0)
                 {
-                    // The whole file is overwritten each time, at DataDirectory joined with the
-                    // IF.OUT.GetOrder name.
-                    using (StreamWriter sw = new StreamWriter(localConfig.DataDirectory + @"\" + IF.OUT.GetOrder, false, enc))
+                    // The whole file is overwritten each time, at FilePath or else at DataDirectory
+                    // joined with the IF.OUT.GetOrder name.
+                    using (StreamWriter sw = new StreamWriter(FilePath ?? localConfig.DataDirectory + @"\" + IF.OUT.GetOrder, false, enc))
                     using (var csv = new CsvWriter(sw))
                     {
                         csv.Configuration.HasHeaderRecord = true;

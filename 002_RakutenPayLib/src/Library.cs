@@ -394,9 +394,9 @@ namespace RakutenPayLib
             
             public void LoggingFile(string[] SourceFiles, string DestDirectory, string ArchiveFile)
             {
-                // Trailing or leading backslashes are trimmed so that the joined path has exactly
-                // one separator.
-                DestDirectory = DestDirectory.Trim('\\');
+                // Trailing backslashes are trimmed so that the joined path has exactly one
+                // separator; leading ones (a network share) stay.
+                DestDirectory = DestDirectory.TrimEnd('\\');
                 foreach (var file in SourceFiles)
                 {
                     var destFile = timestamp + "_" + Path.GetFileName(file);

@@ -147,9 +147,10 @@ namespace RakutenPayLib
             {
                 if (IsAdministrator()) FullControl(FilePath);
                 var serializer = new XmlSerializer(typeof(T));
-                var stream = OpenConfig(FilePath, FileMode.Open);
-                result = (T)serializer.Deserialize(stream);
-                stream.Close();
+                using (var stream = OpenConfig(FilePath, FileMode.Open))
+                {
+                    result = (T)serializer.Deserialize(stream);
+                }
             }
             else 
             {
@@ -215,17 +216,18 @@ namespace RakutenPayLib
 
             ConfigSave(setting,filePath + "rpay.config");
 
-            var sw = new System.IO.StreamWriter(filePath + @"DataDirectory.txt", false, System.Text.Encoding.UTF8);
-            sw.WriteLine("filewin:/" + setting.DataDirectory.Replace(@"\\", @"\").Replace('\\', '/'));
-            sw.WriteLine(setting.Encoding.ToString());
-
-            sw.Close();
+            using (var sw = new System.IO.StreamWriter(filePath + @"DataDirectory.txt", false, System.Text.Encoding.UTF8))
+            {
+                sw.WriteLine("filewin:/" + setting.DataDirectory?.Replace(@"\\", @"\").Replace('\\', '/'));
+                sw.WriteLine(setting.Encoding);
+            }
             if (IsAdministrator()) FullControl(filePath+"DataDirectory.txt");
 
 
-            var sw2 = new System.IO.StreamWriter(filePath + @"InstallDirectory.txt", false, System.Text.Encoding.UTF8);
-            sw2.WriteLine("filewin:/" + MainPath.Replace('\\', '/'));
-            sw2.Close();
+            using (var sw2 = new System.IO.StreamWriter(filePath + @"InstallDirectory.txt", false, System.Text.Encoding.UTF8))
+            {
+                sw2.WriteLine("filewin:/" + MainPath.Replace('\\', '/'));
+            }
             if (IsAdministrator()) FullControl(filePath+"InstallDirectory.txt");
         }
 

@@ -133,11 +133,11 @@ namespace RakutenPayLib
             if(result.orderNumberList != null)
             {
                 // i starts at 1 because the first page is already in hand, so requestPage runs
-                // from 2 to totalPages.
+                // from 2 to totalPages, each page as large as the caller's first one.
                 for(int i = 1; i < result.PaginationResponseModel.totalPages; i++)
                 {
                     RequestJson.SearchOrder.PaginationRequestModel_Class PRM = new RequestJson.SearchOrder.PaginationRequestModel_Class();
-                    PRM.requestRecordsAmount = 1000;
+                    PRM.requestRecordsAmount = request.PaginationRequestModel.requestRecordsAmount;
                     PRM.requestPage = i + 1;
 
                     // The caller's request object is modified, so after this call it holds the

@@ -553,9 +553,16 @@ namespace RakutenPayLib
                     Thread.Sleep(50);
                 }
 
-                // If the body is not valid JSON for T2, deserialization throws. An empty body
-                // gives the default value of T2, which is null for reference types.
-                var result2 = JsonConvert.DeserializeObject<T2>(task.Result.Content);
+                // A body that is empty or not valid JSON for T2 (a network failure or an error
+                // page) gives the default value of T2, so the caller can inspect the response.
+                T2 result2 = default(T2);
+                try
+                {
+                    result2 = JsonConvert.DeserializeObject<T2>(task.Result.Content);
+                }
+                catch (JsonException)
+                {
+                }
                 return (task.Result, result2);
         }
     }

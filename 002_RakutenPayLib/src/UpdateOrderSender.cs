@@ -620,14 +620,14 @@ namespace RakutenPayLib
                 // Stores with no messages write nothing, so an error-free run adds no rows.
                 if (responseMessages.Value.Count > 0)
                 {
-                    // The file is opened in append mode, once per store with messages. A header
-                    // row is written before each store's block, and results from earlier runs stay
-                    // in the file.
+                    // The file is opened in append mode, once per store with messages. Only a new,
+                    // empty file gets the header row, and results from earlier runs stay in the
+                    // file.
                     using (var sw = new StreamWriter(this.localConfig.DataDirectory + "\\" + IF.OUT.UpdateOrderSenderMessage, true, IF.OUT.enc))
                     {
                         using (var cw = new CsvWriter(sw))
                         {
-                            cw.Configuration.HasHeaderRecord = true;
+                            cw.Configuration.HasHeaderRecord = sw.BaseStream.Length == 0;
                             cw.Configuration.RegisterClassMap<Csv.Out.UpdateOrderSenderMessageCsvMap>();
                             cw.Configuration.QuoteAllFields = true;
                             cw.WriteRecords(responseMessages.Value);

@@ -405,13 +405,13 @@ namespace RakutenPayLib
                 if (pair.Value.Count > 0)
                 {
                     // The file is opened in append mode and the same file is shared by all stores.
-                    // Each store's block therefore starts with its own header row, and earlier
-                    // file contents are kept.
+                    // Only a new, empty file gets the header row, and earlier file contents are
+                    // kept.
                     using (StreamWriter sw = new StreamWriter(localConfig.DataDirectory + "\\" + IF.OUT.UpdateOrderShipping, true, IF.OUT.enc))
                     using (CsvWriter csv = new CsvWriter(sw))
                     {
                         //CSVのヘッダレコードを使用する
-                        csv.Configuration.HasHeaderRecord = true;
+                        csv.Configuration.HasHeaderRecord = sw.BaseStream.Length == 0;
                         //コンバーター設定
                         csv.Configuration.RegisterClassMap<Csv.Out.UpdateOrderShippingMap>();
                         //クォートオン
@@ -429,13 +429,13 @@ namespace RakutenPayLib
             {
                 if (pair.Value.Count > 0)
                 {
-                    // Same append behaviour as the result file: one header plus message rows per
-                    // store that has messages.
+                    // Same append behaviour as the result file: the header only in a new file, then
+                    // the message rows of each store that has messages.
                     using (StreamWriter sw = new StreamWriter(localConfig.DataDirectory + "\\" + IF.OUT.UpdateOrderShippingMessage, true, IF.OUT.enc))
                     using (CsvWriter csv = new CsvWriter(sw))
                     {
                         //CSVのヘッダレコードを使用する
-                        csv.Configuration.HasHeaderRecord = true;
+                        csv.Configuration.HasHeaderRecord = sw.BaseStream.Length == 0;
                         //コンバーター設定
                         csv.Configuration.RegisterClassMap<Csv.Out.UpdateOrderShippingMessageCsvMap>();
                         //クォートオン

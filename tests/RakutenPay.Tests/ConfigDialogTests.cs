@@ -69,6 +69,38 @@ namespace RakutenPay.Tests
             }
         }
 
+        /// <summary>A save that fails (here DataDirectory.txt cannot be written) is shown to the user.</summary>
+        [Fact]
+        public void AFailedSaveIsReported()
+        {
+            using (new StandInServer())
+            {
+                TestEnv.NewDataFolder();
+                var blocked = Path.Combine(TestEnv.SettingsFolder, "DataDirectory.txt");
+                File.Delete(blocked);
+                Directory.CreateDirectory(blocked);
+                try
+                {
+                    Assert.Equal(new[] { "確認", "エラー" }, Run(OpenAndSave)["titles"]);
+                }
+                finally
+                {
+                    Directory.Delete(blocked);
+                }
+            }
+        }
+
+        static void OpenAndSave()
+        {
+            using (var user = new ScreenUser())
+            using (var form = new Config())
+            {
+                form.Show();
+                Find<Button>(form, "btnHozon").PerformClick();
+                Put("titles", user.Titles.ToArray());
+            }
+        }
+
         static StoreConfig[] Stores(Config form) => Find<TabControl>(form, "metroTabControl1").TabPages.Cast<TabPage>().Select(p => (StoreConfig)p.Controls[0]).ToArray();
 
         /// <summary>

@@ -38,6 +38,17 @@ namespace RakutenPay.Tests
             Assert.Equal(new[] { "filewin:/C:/Rpay/Data", "shift_jis" }, File.ReadAllLines(Path.Combine(TestEnv.SettingsFolder, "DataDirectory.txt")));
         }
 
+        /// <summary>A setting left empty (null) is saved as an empty line of DataDirectory.txt.</summary>
+        [Fact]
+        public void SettingsWithNoDataFolderOrEncodingAreSavedWhole()
+        {
+            Run(SaveEmpty);
+
+            Assert.Equal(new[] { "filewin:/", "" }, File.ReadAllLines(Path.Combine(TestEnv.SettingsFolder, "DataDirectory.txt")));
+        }
+
+        static void SaveEmpty() => LocalConfig.ConfigSave(new LocalConfig.RpaySetting { UserId = "user01" });
+
         static void Save() => LocalConfig.ConfigSave(new LocalConfig.RpaySetting { UserId = " user01 ", DataDirectory = @" C:\Rpay\Data ", Encoding = "shift_jis", MailAddress = " shop@example.jp " });
     }
 }

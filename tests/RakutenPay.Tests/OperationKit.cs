@@ -46,7 +46,7 @@ namespace RakutenPay.Tests
             File.WriteAllText(Path.Combine(dir, file), string.Join("\r\n", lines) + "\r\n", IF.IN.enc);
         }
 
-        /// <summary>The rows of a written CSV (Shift_JIS); the header rows each store block starts with are left out.</summary>
+        /// <summary>The rows of a written CSV (Shift_JIS); the header row it starts with is left out, a repeated one is not.</summary>
         public static List<string[]> ReadRows(string path)
         {
             var rows = new List<string[]>();
@@ -54,7 +54,7 @@ namespace RakutenPay.Tests
             {
                 string[] row;
                 while ((row = parser.Read()) != null)
-                    if (row[0] != "注文番号") rows.Add(row);
+                    if (row[0] != "注文番号" || rows.Count > 0) rows.Add(row);
             }
             return rows;
         }

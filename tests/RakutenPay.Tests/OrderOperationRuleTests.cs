@@ -50,6 +50,39 @@ namespace RakutenPay.Tests
             }
         }
 
+        /// <summary>
+        /// Every status batch of 100 has its messages recorded (here: 100 order numbers the stand-in
+        /// does not hold), and a refused key (ES01-01, no order list) gives each order an ERROR row.
+        /// </summary>
+        [Fact]
+        public void CancelRecordsTheMessagesOfEveryStatusBatch()
+        {
+            var data = StandInServer.ShippedData();
+            data["users"][0]["Stores"].First(s => (string)s["StoreId"] == "234567")["ServiceSecret"] = "SP234567_wrong";
+            using (new StandInServer(data))
+            {
+                var dir = TestEnv.NewDataFolder();
+                var missing = Enumerable.Range(1, 100).Select(i => "123456-20261231-" + i.ToString("D10")).ToArray();
+                const string B1 = "234567-20261201-0000000001";
+                WriteCsv(dir, IF.IN.CancelOrder, new[] { "注文番号,在庫連動区分,キャンセル理由" }.Concat(missing.Concat(new[] { B1 }).Select(n => n + ",1,1")).ToArray());
+                var cancel = new CancelOrder(Config(), Keys(), Secrets(), Log(), IF.IN.CancelOrder, IF.OUT.CancelOrderMessage, "CancelOrder", ApiEndpoint.cancelOrder);
+                cancel.ImportCsv(); cancel.executes(); cancel.ExportMessageCsv();
+
+                Assert.Equal(missing.Select(n => n + " ERROR").Concat(new[] { B1 + " ERROR" }), Messages(dir, IF.OUT.CancelOrderMessage));
+                Assert.True(cancel.isError);
+            }
+        }
+
+        /// <summary>With the back-office down, its calls give the failed response to inspect instead of throwing.</summary>
+        [Fact]
+        public void RequestPriceWithTheBackOfficeDownIsAFailedResponse()
+        {
+            var (response, allowed) = ServerConfig.GetStatusRequestPrice("user01", "123456");
+
+            Assert.False(response.IsSuccessful);
+            Assert.False(allowed);
+        }
+
         /// <summary>A row whose first six characters name no store of the user is logged and skipped; the other rows go on.</summary>
         [Theory]
         [InlineData("confirm")]

@@ -171,14 +171,14 @@ namespace RakutenPay.Tests
             using (new StandInServer())
             {
                 var dir = TestEnv.NewDataFolder();
-                const string missing = "123456-20261231-0000000099";
-                WriteCsv(dir, IF.IN.GetStatus, "注文番号", A1, missing, B2);
+                const string missing = "123456-20261231-0000000099", missingB = "234567-20261231-0000000099";
+                WriteCsv(dir, IF.IN.GetStatus, "注文番号", A1, missing, B2, missingB);
 
                 Assert.Contains("isError: True", Run("status"));
                 // Store 123456 asks getPayment (one row per payment); store 234567 skips it.
                 Assert.Equal(new[] { A1 + " 100 P0000000001", B2 + " 100 " },
                     ReadRows(Path.Combine(dir, IF.OUT.GetStatus)).Select(r => r[0] + " " + r[1] + " " + r[3]));
-                Assert.Equal(new[] { missing + " ERROR" }, Messages(dir, IF.OUT.GetStatusMessage));
+                Assert.Equal(new[] { missing + " ERROR", missingB + " ERROR" }, Messages(dir, IF.OUT.GetStatusMessage));
             }
         }
     }

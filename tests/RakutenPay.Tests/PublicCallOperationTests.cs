@@ -82,11 +82,12 @@ namespace RakutenPay.Tests
                 var request = new RakutenPayLib.RequestJson.SearchOrder
                 {
                     dateType = 1, startDatetime = "2026-12-01T00:00:00+0900", endDatetime = "2026-12-01T23:59:59+0900", orderProgressList = new System.Collections.Generic.List<int> { 100 },
-                    PaginationRequestModel = new RakutenPayLib.RequestJson.SearchOrder.PaginationRequestModel_Class { requestRecordsAmount = 1000, requestPage = 1 },
+                    PaginationRequestModel = new RakutenPayLib.RequestJson.SearchOrder.PaginationRequestModel_Class { requestRecordsAmount = 500, requestPage = 1 },
                 };
 
+                // Later pages are as large as the caller's first one.
                 Assert.True(search.execute2(request));
-                Assert.Equal(2, search.Response.PaginationResponseModel.totalPages);
+                Assert.Equal(3, search.Response.PaginationResponseModel.totalPages);
                 Assert.Equal(1006, search.Response.orderNumberList.Distinct().Count());
                 Assert.Equal(1006, search.Response.orderNumberList.Count);
             }
@@ -125,7 +126,7 @@ namespace RakutenPay.Tests
         }
 
         [Fact]
-        public void GetOrderExportCsvWritesTheQueuedOrdersToTheDataFolder()
+        public void GetOrderExportCsvWritesTheQueuedOrdersToTheFileGiven()
         {
             using (new StandInServer())
             {
@@ -136,8 +137,9 @@ namespace RakutenPay.Tests
                 getOrder.AddReqeust(new RakutenPayLib.RequestJson.getOrder { orderNumberList = { A5 } });
 
                 Assert.True(getOrder.executes());
-                getOrder.ExportCsv(null);
-                var rows = TestEnv.ReadCsv(Path.Combine(dir, IF.OUT.GetOrder), Encoding.UTF8);
+                getOrder.ExportCsv(Path.Combine(dir, "orders.csv"));
+                Assert.False(File.Exists(Path.Combine(dir, IF.OUT.GetOrder)));
+                var rows = TestEnv.ReadCsv(Path.Combine(dir, "orders.csv"), Encoding.UTF8);
                 // A1 has two items, A5 one: one row per item.
                 Assert.Equal(new[] { A1, A1, A5 }, rows.Select(r => r["注文番号"]));
             }
