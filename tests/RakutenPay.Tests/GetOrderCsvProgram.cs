@@ -12,7 +12,7 @@ namespace RakutenPay.Tests
     /// </summary>
     public static class GetOrderCsvProgram
     {
-        public static string Exe => Path.Combine(StandInServer.RepoRoot, "001_GetOrderCsv", "src", "bin", "Debug", "net48", "GetOrderCsv.exe");
+        public static string Exe => Path.Combine(StandInServer.RepoRoot, "src", "GetOrderCsv", "bin", "Debug", "net48", "GetOrderCsv.exe");
 
         /// <summary>The titles of the windows seen while the last run went on (Mono's X11 windows are named after their controls' text).</summary>
         public static HashSet<string> Windows { get; } = new HashSet<string>();
