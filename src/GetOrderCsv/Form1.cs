@@ -38,10 +38,10 @@ namespace GetOrderCsv
             var strStoreId = args[2];
             var StartDateTime = args[3];
             var EndDateTime = args[4];
-            string[] OrderProgresss = args[5].Split(',');
+            string[] OrderProgresses = args[5].Split(',');
 
             bool IsAuto = false;
-            bool IsAuto2 = false;
+            bool IsAutoUser = false;
             RakutenPayLib.LocalConfig.AutoSetting autoConfig = new RakutenPayLib.LocalConfig.AutoSetting();
 
             // In "auto" user mode, the user id comes from the local config and the status list
@@ -53,9 +53,9 @@ namespace GetOrderCsv
 
                 autoConfig = RakutenPayLib.LocalConfig.AutoConfigLoad();
 
-                OrderProgresss = autoConfig.CheckedCollection.ToArray();
+                OrderProgresses = autoConfig.CheckedCollection.ToArray();
 
-                IsAuto2 = true;
+                IsAutoUser = true;
             }
 
 
@@ -73,8 +73,7 @@ namespace GetOrderCsv
          {
              try
              {
-                RakutenPayLib.LocalConfig.RpaySetting config = new RakutenPayLib.LocalConfig.RpaySetting();
-                config = RakutenPayLib.LocalConfig.ConfigLoad();
+                RakutenPayLib.LocalConfig.RpaySetting config = RakutenPayLib.LocalConfig.ConfigLoad();
 
                 RakutenPayLib.Library.DirectoryCheck(config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog);
 
@@ -119,7 +118,7 @@ namespace GetOrderCsv
                         {
                             if (storeConfig.Auto)
                             {
-                                if (IsAuto2)
+                                if (IsAutoUser)
                                 {
                                     if (autoConfig.StoreCollection.FindIndex(value => value == storeConfig.StoreId) > -1)
                                     {
@@ -171,19 +170,17 @@ namespace GetOrderCsv
                 }
 
 
-                var json = new RakutenPayLib.JsonCsvConverter.GetOrder();
+                var converter = new RakutenPayLib.JsonCsvConverter.GetOrder();
                 foreach (var storeConfig in storeConfigs)
                 {
                     List<int> orderProgressList = new List<int>();
                     // If any entry is not an integer, the list stays empty, because ToArray throws
                     // before AddRange adds anything.
-                    if (OrderProgresss.Length > 0)
+                    if (OrderProgresses.Length > 0)
                     {
                         try
                         {
-                            var i = int.Parse(OrderProgresss[0]);
-
-                            orderProgressList.AddRange(OrderProgresss.Select(s => int.Parse(s)).ToArray());
+                            orderProgressList.AddRange(OrderProgresses.Select(s => int.Parse(s)).ToArray());
                         }
                         catch (Exception)
                         {
@@ -307,13 +304,13 @@ namespace GetOrderCsv
                             getsOrders.AddReqeust(ordersjson);
 
                             getsOrders.executes();
-                            json.AddJson(getsOrders.Reponses);
+                            converter.AddJson(getsOrders.Reponses);
                         }
                     }
                 }
                 log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "注文取得");
 
-                var ExportCount = json.ExportCsv();
+                var ExportCount = converter.ExportCsv();
                 // -1 means nothing was exported; any other value is the exported count.
                 if (ExportCount == -1)
                 {
@@ -324,7 +321,7 @@ namespace GetOrderCsv
                 else
                 {
                     dispMessage = "取得完了";
-                    log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "CSV出力[" + ExportCount.ToString() + "]", "", RakutenPayLib.IF.OUT.GetOrder); ;
+                    log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "CSV出力[" + ExportCount.ToString() + "]", "", RakutenPayLib.IF.OUT.GetOrder);
                 }
 
                 //メール送信
@@ -403,35 +400,35 @@ namespace GetOrderCsv
 
 
 
-                string archiveFiles = "";
+                string archiveFile = "";
                 // The newest archive is reused for 7 days from its creation. After that, a new
                 // yyyyMMdd_archive.zip is started.
-                var files2 = System.IO.Directory.GetFileSystemEntries(config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog, "*archive.zip");
-                if (files2.Length > 0)
+                var archives = System.IO.Directory.GetFileSystemEntries(config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog, "*archive.zip");
+                if (archives.Length > 0)
                 {
                     
                     //古いものが0に来るように
-                    files2 = files2.OrderBy(f => System.IO.File.GetCreationTime(f)).ToArray();
-                    archiveFiles = files2[files2.Length - 1];//最後に増えたもの
-                    if (DateTime.Now > System.IO.File.GetCreationTime(archiveFiles).AddDays(7))
+                    archives = archives.OrderBy(f => System.IO.File.GetCreationTime(f)).ToArray();
+                    archiveFile = archives[archives.Length - 1];//最後に増えたもの
+                    if (DateTime.Now > System.IO.File.GetCreationTime(archiveFile).AddDays(7))
                     {
-                        archiveFiles = config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog + "\\" + DateTime.Now.ToString("yyyyMMdd") + "_archive.zip";
-                        log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "注文取得新規archive作成_" + archiveFiles);
+                        archiveFile = config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog + "\\" + DateTime.Now.ToString("yyyyMMdd") + "_archive.zip";
+                        log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "注文取得新規archive作成_" + archiveFile);
                     }
 
                 }
                 else
                 {
-                    archiveFiles = config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog + "\\" + DateTime.Now.ToString("yyyyMMdd") + "_archive.zip";
-                    log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "注文取得新規archive作成_" + archiveFiles);
+                    archiveFile = config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog + "\\" + DateTime.Now.ToString("yyyyMMdd") + "_archive.zip";
+                    log.LogWrite(strStoreId, this, System.Reflection.MethodInfo.GetCurrentMethod(), "注文取得新規archive作成_" + archiveFile);
                 }
 
                 //アーカイブ
-                RakutenPayLib.Library.Logging comm = new RakutenPayLib.Library.Logging();
+                RakutenPayLib.Library.Logging logging = new RakutenPayLib.Library.Logging();
                 string[] outputs = { config.DataDirectory + "\\" + RakutenPayLib.IF.OUT.GetOrder, config.DataDirectory + "\\" + RakutenPayLib.IF.OUT.GetOrderMessage };
                 // The result of AddArchive becomes isCancel. When it is true, the task ends
                 // without setting isCompleted, and the waiting loop also stops.
-                isCancel = RakutenPayLib.Library.AddArchive(comm, log, outputs, config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog, archiveFiles, this, "注文取得ファイルarchive追加_", isCancel);
+                isCancel = RakutenPayLib.Library.AddArchive(logging, log, outputs, config.DataDirectory + RakutenPayLib.IF.OUT.GetOrderLog, archiveFile, this, "注文取得ファイルarchive追加_", isCancel);
                 if (isCancel)
                 {
                     return;
@@ -489,7 +486,7 @@ namespace GetOrderCsv
             var strStoreId = args[2];
             var StartDateTime = args[3];
             var EndDateTime = args[4];
-            string[] OrderProgresss = args[5].Split(',');
+            string[] OrderProgresses = args[5].Split(',');
 
             this.metroLabel1.Text = "店舗ID：" + strStoreId;
             this.metroLabel2.Text = StartDateTime;
