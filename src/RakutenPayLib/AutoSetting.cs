@@ -59,17 +59,17 @@ namespace RakutenPayLib
             // appended directly. Example: "C:\App\Tool.exe" gives "C:\App\".
             strOwnpath = myAssembly.Location.Substring(0, myAssembly.Location.LastIndexOf(Path.DirectorySeparatorChar)) + @"\";
 
-			bool flag = true;
+			bool noAutoStore = true;
 			setting = LocalConfig.ConfigLoad();
 			if (setting.OK())
 			{
 				
 				args1 = setting.UserId;
 				// The window only opens when at least one store of this user has Auto set;
-				// otherwise the flag stays true and the process exits below.
+				// otherwise noAutoStore stays true and the process exits below.
 				foreach (ServerConfig.JsonGetRpayUserInfoResult.RpayStore store in ServerConfig.GetRpayUserInfo(setting.UserId).Item2.Stores)
 				{
-					if (store.Auto == true) { flag = false; }
+					if (store.Auto == true) { noAutoStore = false; }
 				}
 			}
 			else
@@ -81,7 +81,7 @@ namespace RakutenPayLib
 				return;
 			}
 
-			if (flag)
+			if (noAutoStore)
 			{
 				MetroFramework.MetroMessageBox.Show(this, "自動実行は別途お申し込みが必要な機能です", "無効", MessageBoxButtons.OK, MessageBoxIcon.Information);
 				Environment.Exit(0);
@@ -199,7 +199,7 @@ namespace RakutenPayLib
 		/// Toggles editing of the start date. The tile caption holds the state: "ロック" means editing
 		/// is open, so a click cancels and restores the values held when unlocking.
 		/// </summary>
-		private void metroTile4_Click(object sender, EventArgs e)
+		private void tileModify_Click(object sender, EventArgs e)
 		{
 			if (this.tileModify.Text == "ロック")
 			{
@@ -385,7 +385,7 @@ namespace RakutenPayLib
             this.tileModify.TabIndex = 10;
             this.tileModify.Text = "ロック解除";
             this.tileModify.UseSelectable = true;
-            this.tileModify.Click += new System.EventHandler(this.metroTile4_Click);
+            this.tileModify.Click += new System.EventHandler(this.tileModify_Click);
             // 
             // tileSave
             // 

@@ -13,7 +13,7 @@ namespace RakutenPayLib
 {
     /// <summary>
     /// Handles the HTTP calls to the API. The default constructor sets a timeout of 10000 ms, a
-    /// Retry of 10 and a WaitTime of 500; only TimeOut is used in the shown methods.
+    /// Retry of 10 and a WaitTime of 500; only TimeOut is used in this class.
     /// </summary>
     public class Connect
     {
@@ -62,8 +62,6 @@ namespace RakutenPayLib
             ServicePointManager.ServerCertificateValidationCallback = OnRemoteCertificateValidationCallback;
             
             
-            string postData = data;
-
             using (HttpClient client = new HttpClient())
             {
                 HttpResponseModel response = new HttpResponseModel();
@@ -75,7 +73,7 @@ namespace RakutenPayLib
                 //AuthKey追加
                 client.DefaultRequestHeaders.Add("Authorization", this.AuthKey);
                 //JsonHeaderで送る
-                StringContent content = new StringContent(postData, Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(data, Encoding.UTF8, "application/json");
 
                 //HTTPのPOSTを行う
                 HttpResponseMessage res = await client.PostAsync(url, content);

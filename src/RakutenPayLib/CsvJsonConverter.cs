@@ -109,7 +109,7 @@ namespace RakutenPayLib
         {
             int v;
             if (Int32.TryParse(s, out v))
-                return (int?)v;
+                return v;
             else
                 return null;
         }

@@ -104,15 +104,15 @@ namespace RakutenPayLib
         {
             Connect connect = new Connect();
             connect.CreateAuthKey(this.ServiceSecret, this.LicenseKey);
-            string jsonString2 = connect.ToApi<RequestJson.getOrder, string>(ApiEndpoint.getOrder, request, this.log).Item2;
-            jsonString2 = jsonString2.Replace(@"\r\n", @"\n");
-            jsonString2 = jsonString2.Replace(@"\n", @"\r\n");
+            string jsonString = connect.ToApi<RequestJson.getOrder, string>(ApiEndpoint.getOrder, request, this.log).Item2;
+            jsonString = jsonString.Replace(@"\r\n", @"\n");
+            jsonString = jsonString.Replace(@"\n", @"\r\n");
 
             // The text is converted to Shift_JIS-compatible characters before parsing, so the CSV
             // output receives the converted text.
-            jsonString2 = Library.ConvertUnicodeCharToShiftJis(jsonString2);
+            jsonString = Library.ConvertUnicodeCharToShiftJis(jsonString);
 
-            var Responses = JsonConvert.DeserializeObject<ResponseJson.getOrder>(jsonString2);
+            var Responses = JsonConvert.DeserializeObject<ResponseJson.getOrder>(jsonString);
             // Each call appends one response. Nothing here ever clears the list.
             this._Responses.Add(Responses);
 

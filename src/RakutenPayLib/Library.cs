@@ -352,7 +352,7 @@ namespace RakutenPayLib
             // The limit is 1,200,000 ms, which is 20 minutes.
             System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
             sw.Start();
-            const long timeoutSeconds = 1200000; //Timeout時間(ミリ秒単位)
+            const long timeoutMilliseconds = 1200000; //Timeout時間(ミリ秒単位)
             bool End = false;
 
             // The flag is set only after both the archive step and the log write have finished.
@@ -367,7 +367,7 @@ namespace RakutenPayLib
             // but does not stop the task, which keeps running.
             while ((!task.IsCompleted)&&(!End))
             {
-                if (sw.ElapsedMilliseconds > timeoutSeconds)
+                if (sw.ElapsedMilliseconds > timeoutMilliseconds)
                 {
                     sw.Stop();
                     log.LogWrite("", obj, MethodBase.GetCurrentMethod(), "タスクのキャンセルが行われました");

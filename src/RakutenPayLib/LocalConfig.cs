@@ -134,9 +134,9 @@ namespace RakutenPayLib
         {
             if (Environment.OSVersion.Platform != PlatformID.Win32NT) return; // file ACLs exist on Windows only
             var everyoneFullControl = new FileSystemAccessRule(new NTAccount("everyone"), FileSystemRights.FullControl, AccessControlType.Allow);
-            var infomation = File.GetAccessControl(FilePath);
-            infomation.AddAccessRule(everyoneFullControl);
-            File.SetAccessControl(FilePath, infomation);
+            var accessControl = File.GetAccessControl(FilePath);
+            accessControl.AddAccessRule(everyoneFullControl);
+            File.SetAccessControl(FilePath, accessControl);
         }
 
         private static T ConfigOpenCreate<T>(String FilePath) where T : new()

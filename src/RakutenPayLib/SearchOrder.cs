@@ -143,17 +143,17 @@ namespace RakutenPayLib
                     // The caller's request object is modified, so after this call it holds the
                     // last page requested.
                     request.PaginationRequestModel = PRM;
-                    var result2 = Request(request);
-                    if(result2.Results != null)
+                    var pageResult = Request(request);
+                    if(pageResult.Results != null)
                     {
                         // On a failing later page, the pages merged so far stay in Response, and
                         // its Results is replaced by the error.
-                        _Response.Results = result2.Results;
+                        _Response.Results = pageResult.Results;
                         return false;
                     }
 
-                    _Response.MessageModelList.AddRange(result2.MessageModelList);
-                    _Response.orderNumberList.AddRange(result2.orderNumberList);
+                    _Response.MessageModelList.AddRange(pageResult.MessageModelList);
+                    _Response.orderNumberList.AddRange(pageResult.orderNumberList);
                 }
             }
 

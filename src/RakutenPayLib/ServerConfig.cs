@@ -501,15 +501,13 @@ namespace RakutenPayLib
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(OnRemoteCertificateValidationCallback);
 
-            string json = data;
-
             using (var client = new HttpClient())
             {
                 HttpResponseModel response = new HttpResponseModel();
 
                 client.Timeout = TimeSpan.FromMilliseconds(TimeOut);
 
-                var content = new StringContent(json, Encoding.UTF8, "application/json");
+                var content = new StringContent(data, Encoding.UTF8, "application/json");
 
                 var result = await client.PostAsync(url, content);
                 response.StatusCode = result.StatusCode;
@@ -530,8 +528,6 @@ namespace RakutenPayLib
         /// </summary>
         static public (IRestResponse, T2) ToApi<T1, T2>(string url, T1 json)
         {
-                string json2 = JsonConvert.SerializeObject(json, new JsonConverter[] { new IsoDateTimeConverter() });
-
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(OnRemoteCertificateValidationCallback);
 
@@ -555,15 +551,15 @@ namespace RakutenPayLib
 
                 // A body that is empty or not valid JSON for T2 (a network failure or an error
                 // page) gives the default value of T2, so the caller can inspect the response.
-                T2 result2 = default(T2);
+                T2 result = default(T2);
                 try
                 {
-                    result2 = JsonConvert.DeserializeObject<T2>(task.Result.Content);
+                    result = JsonConvert.DeserializeObject<T2>(task.Result.Content);
                 }
                 catch (JsonException)
                 {
                 }
-                return (task.Result, result2);
+                return (task.Result, result);
         }
     }
 }

@@ -156,7 +156,7 @@ namespace RakutenPayLib
             }
 
             // 現在の配送データ
-            List<Csv.In.UpdateOrderShippingCsv> AftorDates = new List<Csv.In.UpdateOrderShippingCsv>(updateShippings.OrderBy(n => n.OrderNumber).OrderBy(n => n.BasketId));
+            List<Csv.In.UpdateOrderShippingCsv> nowCsvData = new List<Csv.In.UpdateOrderShippingCsv>(updateShippings.OrderBy(n => n.OrderNumber).OrderBy(n => n.BasketId));
 
             // 入力データ
             List<Csv.In.UpdateOrderShippingCsv> sortedCsvData = new List<Csv.In.UpdateOrderShippingCsv>(CsvData.OrderBy(n => n.OrderNumber).OrderBy(n => n.BasketId));
@@ -171,10 +171,10 @@ namespace RakutenPayLib
             foreach (string OrderNumber in targetOrder){
 
                 // バスケットごとのデータ洗い出し
-                foreach(string basketId in AftorDates.FindAll(value => value.OrderNumber == OrderNumber).Select(x => x.BasketId).Distinct().ToList()) {
+                foreach(string basketId in nowCsvData.FindAll(value => value.OrderNumber == OrderNumber).Select(x => x.BasketId).Distinct().ToList()) {
 
                     // 現在の情報
-                    List<Csv.In.UpdateOrderShippingCsv> targetNowCsv = AftorDates.FindAll(value => value.OrderNumber == OrderNumber && value.BasketId == basketId);
+                    List<Csv.In.UpdateOrderShippingCsv> targetNowCsv = nowCsvData.FindAll(value => value.OrderNumber == OrderNumber && value.BasketId == basketId);
 
                     // 入力データ
                     List<Csv.In.UpdateOrderShippingCsv> targetSortedCsv = sortedCsvData.FindAll(value => value.OrderNumber == OrderNumber && value.BasketId == basketId);
@@ -313,7 +313,7 @@ namespace RakutenPayLib
                                 // stored for export.
                                 if (Message.messageType == "ERROR" || Message.messageType == "WARN") {
                                     _isError = true;
-                                    log.LogWrite(pair.Key, this, MethodBase.GetCurrentMethod(), "エラーあり[" + Message.messageType + "][OrderNumber]" + (string)request["orderNumber"] + "[ShippingDetailId]" + Message.shippingDetailId + "[Code]" + Message.messageCode + "[Message]" + Message.message);
+                                    log.LogWrite(pair.Key, this, MethodBase.GetCurrentMethod(), "エラーあり[" + Message.messageType + "][OrderNumber]" + request["orderNumber"] + "[ShippingDetailId]" + Message.shippingDetailId + "[Code]" + Message.messageCode + "[Message]" + Message.message);
                                 }
                             }
                         }
@@ -385,11 +385,11 @@ namespace RakutenPayLib
             res.OrderModelList = new List<ResponseJson.getOrder.OrderModel_Class>();
 
             // 100件ずつ分割して処理
-            foreach (var gcnl in Library.Chunk<string>(orderNumberList, 100).ToList())
+            foreach (var chunk in Library.Chunk<string>(orderNumberList, 100).ToList())
             {
                 RakutenPayLib.GetOrder GetOrder = new RakutenPayLib.GetOrder(UserId, StoreId, LicenseKey, ServiceSecret, log);
                 RakutenPayLib.RequestJson.getOrder param = new RakutenPayLib.RequestJson.getOrder();
-                param.orderNumberList = gcnl.ToList();
+                param.orderNumberList = chunk.ToList();
                 var partialRes = GetOrder.getShippingModel(param);
                 res.OrderModelList.AddRange(partialRes.OrderModelList);
                 res.MessageModelList.AddRange(partialRes.MessageModelList);
